@@ -1,0 +1,17 @@
+using Avalonia.Controls;
+using Avalonia.Input;
+
+public sealed partial class SplashWindow : Window
+{
+    public SplashWindow() { InitializeComponent(true); }
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+        // Escape lets the user dismiss the splash early; the key still passes to the base handler.
+        if (e.Key == Key.Escape)
+        {
+            Close();
+        }
+        base.OnKeyDown(e);
+    }
+}

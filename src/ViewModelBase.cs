@@ -1,0 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+/// <summary>
+/// Base for view models, giving them property change notification from ObservableObject.
+/// </summary>
+public class ViewModelBase : ObservableObject
+{
+    public ViewModelBase() { }
+}
