@@ -1,5 +1,7 @@
 using System.Reflection;
 
+namespace ObmeVex;
+
 /// <summary>
 /// Product metadata read once from the executing assembly's attributes, each with a fixed fallback
 /// when the attribute is absent.

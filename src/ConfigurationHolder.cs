@@ -1,3 +1,5 @@
+namespace ObmeVex;
+
 /// <summary>
 /// Holds no state; it has only an empty constructor.
 /// </summary>

@@ -7,6 +7,8 @@ using NetSparkleUpdater.UI.Avalonia.Controls;
 using NetSparkleUpdater.UI.Avalonia.Interfaces;
 using NetSparkleUpdater.UI.Avalonia.ViewModels;
 
+namespace ObmeVex;
+
 public sealed partial class DownloadProgressWindow : BaseWindow, IDownloadProgress, IBackgroundColorChanger
 {
     private bool downloadFinished;
@@ -44,5 +46,31 @@ public sealed partial class DownloadProgressWindow : BaseWindow, IDownloadProgre
     public void ChangeBackgroundColor(Brush color)
     {
         Background = color;
+    }
+
+    public void OnDownloadProgressChanged(long bytesReceived, long totalBytes)
+    {
+        viewModel.UpdateProgress(bytesReceived, totalBytes);
+    }
+
+    /// <summary>
+    /// Only a valid download enables the install button.
+    /// </summary>
+    public void FinishedDownloadingFile(bool isDownloadedFileValid)
+    {
+        downloadFinished = isDownloadedFileValid;
+        installButton.IsEnabled = downloadFinished;
+        viewModel.FinishDownload(isDownloadedFileValid);
+    }
+
+    /// <summary>
+    /// The install button stays disabled until the download has finished; it then reports that
+    /// the download should be installed.
+    /// </summary>
+    private void SetupWindow()
+    {
+        installButton = InstallButton;
+        installButton.IsEnabled = false;
+        installButton.Click += (_, _) => DownloadProcessCompleted?.Invoke(this, true);
     }
 }

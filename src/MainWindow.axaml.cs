@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia;
@@ -7,11 +8,39 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using ClosedXML.Excel;
 
+namespace ObmeVex;
+
 public sealed partial class MainWindow : Window
 {
     private UnitConverterViewModel? _viewModel;
 
     private static Action<object>? s_intentHandler;
+
+    /// <summary>
+    /// The Calculate button and Enter in the input box validate and calculate; Enter in, or leaving,
+    /// the output box applies the inverse conversion.
+    /// </summary>
+    public MainWindow()
+    {
+        InitializeComponent();
+        CalculateButton.Click += (_, _) => ValidateAndCalculate();
+        InputBox.KeyDown += (_, e) => { if (e.Key == Key.Enter) ValidateAndCalculate(); };
+        OutputBox.KeyDown += (_, e) => { if (e.Key == Key.Enter) RecalculateFromOutputBox(); };
+        OutputBox.LostFocus += (_, _) => RecalculateFromOutputBox();
+    }
+
+    private void OnViewModelPropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == nameof(UnitConverterViewModel.IsResultsPaneVisible))
+            OnViewModelPropertyChanged(_viewModel!.IsResultsPaneVisible);
+        else if (e.PropertyName == nameof(UnitConverterViewModel.ShowFullDescription))
+            ResultsGrid.Columns[2].IsVisible = _viewModel!.ShowFullDescription;
+    }
+
+    private void OnViewModelPropertyChanged(bool isResultsPaneVisible)
+    {
+        ResultsPane.IsVisible = isResultsPaneVisible;
+    }
 
     protected override void OnDataContextChanged(EventArgs e)
     {
@@ -93,13 +122,13 @@ public sealed partial class MainWindow : Window
         return true;
     }
 
-    private async void CopySelectedResults_OnClick(object? intent)
+    public async void CopySelectedResults_OnClick(object? intent)
     {
         if (await WriteSelectedResultRowsToClipboardAsync())
             await TriggerLabelFlashAsync("Selected results copied to clipboard!", 2000);
     }
 
-    private async void SaveCsv_OnClick(object? intent)
+    public async void SaveCsv_OnClick(object? intent)
     {
         // Nothing is exported when there are no results, and no picker is shown.
         if (DataContext is not UnitConverterViewModel vm || !vm.AllResults.Any()) return;
@@ -143,7 +172,7 @@ public sealed partial class MainWindow : Window
         await TriggerLabelFlashAsync("CSV exported successfully!", 2000);
     }
 
-    private async void SaveExcel_OnClick(object? intent)
+    public async void SaveExcel_OnClick(object? intent)
     {
         if (DataContext is not UnitConverterViewModel vm || !vm.AllResults.Any()) return;
         var picker = new Avalonia.Platform.Storage.FilePickerSaveOptions
@@ -185,7 +214,7 @@ public sealed partial class MainWindow : Window
         await TriggerLabelFlashAsync("Excel exported successfully!", 2000);
     }
 
-    private async void CopyAllResults_OnClick(object? intent)
+    public async void CopyAllResults_OnClick(object? intent)
     {
         if (DataContext is not UnitConverterViewModel vm) return;
         if (vm.CopyAllToClipboardCommand.CanExecute(null))
@@ -194,16 +223,16 @@ public sealed partial class MainWindow : Window
         await TriggerLabelFlashAsync("All results copied to clipboard!", 2000);
     }
 
-    private async void CheckForUpdates_OnClick(object? intent)
+    public async void CheckForUpdates_OnClick(object? intent)
     {
         // Packaged installs skip this in-app update check.
-        if (PackageIdentityNative.IsPackaged())
+        if (PackageIdentityNative.HasPackageIdentity())
             return;
         if (Application.Current is UpdaterApplication app)
             await app.CheckForUpdatesAsync();
     }
 
-    private async void AboutMenuItem_OnClick(object? intent)
+    public async void AboutMenuItem_OnClick(object? intent)
         => await new AboutDialog().ShowDialog(this);
 
     /// <summary>

@@ -5,6 +5,8 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media.Imaging;
 using NetSparkleUpdater.UI.Avalonia.ViewModels;
 
+namespace ObmeVex;
+
 public sealed partial class MessageNotificationWindow : Window
 {
     /// <summary>
@@ -24,5 +26,10 @@ public sealed partial class MessageNotificationWindow : Window
         // Tunnel routing sees the press before child controls handle it, so dragging works from
         // anywhere in the window.
         AddHandler(InputElement.PointerPressedEvent, MoveOnPointerPressed, RoutingStrategies.Tunnel, handledEventsToo: false);
+    }
+
+    private void MoveOnPointerPressed(object? sender, PointerPressedEventArgs e)
+    {
+        BeginMoveDrag(e);
     }
 }

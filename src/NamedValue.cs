@@ -1,3 +1,5 @@
+namespace ObmeVex;
+
 /// <summary>
 /// Pairs a name with an integer; both are fixed at construction.
 /// </summary>
@@ -11,4 +13,6 @@ public sealed class NamedValue
         this.name = name;
         this.value = value;
     }
+
+    public string Name => name;
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace ObmeVex;
+
 public sealed partial class ResourceTable
 {
     private readonly Dictionary<string, ConversionRecord> records = new Dictionary<string, ConversionRecord>();

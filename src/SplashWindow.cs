@@ -1,6 +1,8 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 
+namespace ObmeVex;
+
 public sealed partial class SplashWindow : Window
 {
     public SplashWindow() { InitializeComponent(true); }

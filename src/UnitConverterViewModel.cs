@@ -3,8 +3,11 @@ using Avalonia.Media;
 using System;
 using System.Buffers.Binary;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
+
+namespace ObmeVex;
 
 public sealed partial class UnitConverterViewModel : ViewModelBase
 {
@@ -109,6 +112,14 @@ public sealed partial class UnitConverterViewModel : ViewModelBase
       _fromUnit = fromUnit;
       _value = value;
     }
+
+    public double Ued => _value;
+    public string UnitName => _fromUnit;
+
+    /// <summary>
+    /// The value in the current culture with digit grouping, as a reader expects it.
+    /// </summary>
+    public string Winert => _value.ToString("#,0.##########", CultureInfo.CurrentCulture);
   }
 
   private readonly ResourceTable _model = new();
@@ -177,6 +188,7 @@ public sealed partial class UnitConverterViewModel : ViewModelBase
       OnPropertyChanged(nameof(SelectedCategory));
       // Passes true here, unlike the display toggle, which passes false.
       UpdateFullDescriptionFlags(true);
+      LoadUnits();
       RefreshUnitCommand();
       CalculateAllConversions();
     }

@@ -5,6 +5,8 @@ using Avalonia.Interactivity;
 using Avalonia.Media.Imaging;
 using NetSparkleUpdater.Interfaces;
 
+namespace ObmeVex;
+
 public sealed partial class UpdateCheckWindow : Window, ICheckingForUpdates
 {
     public event EventHandler UpdatesUIClosing;
@@ -28,5 +30,15 @@ public sealed partial class UpdateCheckWindow : Window, ICheckingForUpdates
         {
             iconImage.Source = icon;
         }
+    }
+
+    private void Window_Closing(object? sender, WindowClosingEventArgs e)
+    {
+        UpdatesUIClosing?.Invoke(this, EventArgs.Empty);
+    }
+
+    private void Window_PointerPressed(object? sender, PointerPressedEventArgs e)
+    {
+        BeginMoveDrag(e);
     }
 }

@@ -11,9 +11,12 @@ using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.SignatureVerifiers;
 
+namespace ObmeVex;
+
 public sealed partial class UpdaterApplication : Application
 {
     private SparkleUpdater updater;
+    private ConfigurationHolder configuration;
 
     public UpdaterApplication()
     {
@@ -113,5 +116,29 @@ public sealed partial class UpdaterApplication : Application
         {
             updater.ShowUpdateNeededUI(info.Updates, false);
         }
+    }
+
+    private void InitializeServices()
+    {
+        configuration = new ConfigurationHolder();
+    }
+
+    private static void HandleUnhandledException(object sender, UnhandledExceptionEventArgs e)
+    {
+        Console.Error.WriteLine(e.ExceptionObject);
+    }
+
+    private static void HandleUnhandledException(object? sender, UnobservedTaskExceptionEventArgs e)
+    {
+        Console.Error.WriteLine(e.Exception);
+    }
+
+    /// <summary>
+    /// Marked handled so that an exception in a UI handler leaves the window open.
+    /// </summary>
+    private static void HandleUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+    {
+        Console.Error.WriteLine(e.Exception);
+        e.Handled = true;
     }
 }

@@ -1,5 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 
+namespace ObmeVex;
+
 /// <summary>
 /// Base for view models, giving them property change notification from ObservableObject.
 /// </summary>
