@@ -151,7 +151,7 @@ public sealed partial class MainWindow : Window
         // formatting, so 1.5 is written as "1.500000".
         var sep = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
         var sb = new System.Text.StringBuilder();
-        sb.AppendLine($"Unit{sep}Ued{sep}Winert");
+        sb.AppendLine($"Ued{sep}Unit{sep}Winert");
         foreach (var row in vm.AllResults)
         {
             sb.Append(row.Ued.ToString("F6", System.Globalization.CultureInfo.InvariantCulture));
@@ -167,6 +167,9 @@ public sealed partial class MainWindow : Window
         await using (var stream = await file.OpenWriteAsync())
         await using (var wri = new System.IO.StreamWriter(stream, new System.Text.UTF8Encoding(true)))
         {
+            // Truncate first so that overwriting a longer existing file leaves no trailing bytes
+            // from it.
+            stream.SetLength(0);
             await wri.WriteAsync(sb.ToString());
         }
         await TriggerLabelFlashAsync("CSV exported successfully!", 2000);
@@ -191,8 +194,8 @@ public sealed partial class MainWindow : Window
         if (file == null) return;
         using var wb = new XLWorkbook();
         var ws = wb.AddWorksheet("Resultaten");
-        ws.Cell(1, 1).Value = "Unit";
-        ws.Cell(1, 2).Value = "Ued";
+        ws.Cell(1, 1).Value = "Ued";
+        ws.Cell(1, 2).Value = "Unit";
         ws.Cell(1, 3).Value = "Winert";
         ws.Range("A1:C1").Style.Font.Bold = true;
         int r = 2;
