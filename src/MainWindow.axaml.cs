@@ -112,9 +112,9 @@ public sealed partial class MainWindow : Window
         var sb = new System.Text.StringBuilder();
         foreach (var row in selected)
         {
-            sb.Append(row.Ued).Append('\t');
+            sb.Append(row.Value).Append('\t');
             sb.Append(row.UnitName).Append('\t');
-            sb.Append(row.Winert).AppendLine();
+            sb.Append(row.FormattedValue).AppendLine();
         }
         var tl = TopLevel.GetTopLevel(this);
         if (tl?.Clipboard == null) return false;
@@ -154,14 +154,14 @@ public sealed partial class MainWindow : Window
         sb.AppendLine($"Ued{sep}Unit{sep}Winert");
         foreach (var row in vm.AllResults)
         {
-            sb.Append(row.Ued.ToString("F6", System.Globalization.CultureInfo.InvariantCulture));
+            sb.Append(row.Value.ToString("F6", System.Globalization.CultureInfo.InvariantCulture));
             sb.Append(sep);
             sb.Append(row.UnitName);
             sb.Append(sep);
             // The third field is always quoted and inner quotes are doubled, so a separator or
             // quote inside it stays in one cell. Example: a"b becomes "a""b". A null value becomes
             // "".
-            sb.Append('"').Append(row.Winert?.Replace("\"", "\"\"") ?? string.Empty).Append('"');
+            sb.Append('"').Append(row.FormattedValue?.Replace("\"", "\"\"") ?? string.Empty).Append('"');
             sb.AppendLine();
         }
         await using (var stream = await file.OpenWriteAsync())
@@ -201,9 +201,9 @@ public sealed partial class MainWindow : Window
         int r = 2;
         foreach (var row in vm.AllResults)
         {
-            ws.Cell(r, 1).Value = row.Ued;
+            ws.Cell(r, 1).Value = row.Value;
             ws.Cell(r, 2).Value = row.UnitName;
-            ws.Cell(r, 3).Value = row.Winert;
+            ws.Cell(r, 3).Value = row.FormattedValue;
             r++;
         }
         ws.Columns().AdjustToContents();

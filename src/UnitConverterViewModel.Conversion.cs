@@ -131,7 +131,7 @@ public sealed partial class UnitConverterViewModel
     sb.AppendLine("Ued\tUnitName\tWinert");
     foreach (ConversionResult row in results)
     {
-      sb.Append(row.Ued).Append('\t').Append(row.UnitName).Append('\t').Append(row.Winert).AppendLine();
+      sb.Append(row.Value).Append('\t').Append(row.UnitName).Append('\t').Append(row.FormattedValue).AppendLine();
     }
     return sb.ToString();
   }

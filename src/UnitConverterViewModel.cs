@@ -103,23 +103,23 @@ public sealed partial class UnitConverterViewModel : ViewModelBase
   public sealed record ConversionResult
   {
     private readonly string _category;
-    private readonly string _fromUnit;
+    private readonly string _unit;
     private readonly double _value;
 
-    public ConversionResult(string category, string fromUnit, double value)
+    public ConversionResult(string category, string unit, double value)
     {
       _category = category;
-      _fromUnit = fromUnit;
+      _unit = unit;
       _value = value;
     }
 
-    public double Ued => _value;
-    public string UnitName => _fromUnit;
+    public double Value => _value;
+    public string UnitName => _unit;
 
     /// <summary>
     /// The value in the current culture with digit grouping, as a reader expects it.
     /// </summary>
-    public string Winert => _value.ToString("#,0.##########", CultureInfo.CurrentCulture);
+    public string FormattedValue => _value.ToString("#,0.##########", CultureInfo.CurrentCulture);
   }
 
   private readonly ResourceTable _model = new();

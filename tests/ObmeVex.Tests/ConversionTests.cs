@@ -80,8 +80,8 @@ public class ConversionTests
         vm.CalculateAllCommand.Execute(null);
 
         Assert.Equal(vm.FromUnits, vm.AllResults.Select(r => r.UnitName));
-        Assert.Equal(1500, vm.AllResults[0].Ued);
-        Assert.Equal(150000, vm.AllResults.Single(r => r.UnitName == "Centimetre").Ued, 6);
+        Assert.Equal(1500, vm.AllResults[0].Value);
+        Assert.Equal(150000, vm.AllResults.Single(r => r.UnitName == "Centimetre").Value, 6);
         Assert.True(vm.HasAllResults);
 
         vm.InputValue = "abc";
@@ -103,7 +103,7 @@ public class ConversionTests
 
         var lines = text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray();
         Assert.Equal("Ued\tUnitName\tWinert", lines[0]);
-        Assert.Equal($"100\tCelsius\t{vm.AllResults[0].Winert}", lines[1]);
+        Assert.Equal($"100\tCelsius\t{vm.AllResults[0].FormattedValue}", lines[1]);
         Assert.Equal(5, lines.Length);
     }
 }

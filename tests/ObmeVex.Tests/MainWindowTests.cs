@@ -92,7 +92,7 @@ public class MainWindowTests
         window.CopySelectedResults_OnClick(null);
         var text = window.Clipboard!.GetTextAsync().GetAwaiter().GetResult();
 
-        Assert.Equal($"0.001\tKilometre\t{vm.AllResults[1].Winert}", text!.TrimEnd());
+        Assert.Equal($"0.001\tKilometre\t{vm.AllResults[1].FormattedValue}", text!.TrimEnd());
         Assert.Equal("Selected results copied to clipboard!", window.MessageText.Text);
     }
 
