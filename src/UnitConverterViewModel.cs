@@ -1,4 +1,5 @@
 using Avalonia.Collections;
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Media;
 using System;
 using System.Buffers.Binary;
@@ -157,16 +158,12 @@ public sealed partial class UnitConverterViewModel : ViewModelBase
   /// </summary>
   private async void CopyContent(object? obj)
   {
-    string header = GetPlainTextForResultsTable(AllResults);
+    string text = GetPlainTextForResultsTable(AllResults);
 
-    if (Avalonia.Application.Current?.ApplicationLifetime is
-            Avalonia
-            .Controls
-            .ApplicationLifetimes
-            .IClassicDesktopStyleApplicationLifetime desktopClipboardHelper &&
-        desktopClipboardHelper.MainWindow?.Clipboard is { } clipboard)
+    if (Avalonia.Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop &&
+        desktop.MainWindow?.Clipboard is { } clipboard)
     {
-      await clipboard.SetTextAsync(header);
+      await clipboard.SetTextAsync(text);
     }
   }
 
