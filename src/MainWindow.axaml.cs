@@ -132,7 +132,7 @@ public sealed partial class MainWindow : Window
     {
         // Nothing is exported when there are no results, and no picker is shown.
         if (DataContext is not UnitConverterViewModel vm || !vm.AllResults.Any()) return;
-        var picker = new Avalonia.Platform.Storage.FilePickerSaveOptions
+        var options = new Avalonia.Platform.Storage.FilePickerSaveOptions
         {
             Title = "Export CSV",
             SuggestedFileName = $"ObmeVex_Export_{DateTime.Now:yyyyMMdd_HHmm}",
@@ -144,7 +144,7 @@ public sealed partial class MainWindow : Window
         };
         var tl = TopLevel.GetTopLevel(this);
         if (tl?.StorageProvider is not { } sp) return;
-        var file = await sp.SaveFilePickerAsync(picker);
+        var file = await sp.SaveFilePickerAsync(options);
         if (file == null) return;
         // The separator follows the current culture's list separator, so the header and rows match
         // what a spreadsheet expects locally. The number in the first column always uses invariant
@@ -165,12 +165,12 @@ public sealed partial class MainWindow : Window
             sb.AppendLine();
         }
         await using (var stream = await file.OpenWriteAsync())
-        await using (var wri = new System.IO.StreamWriter(stream, new System.Text.UTF8Encoding(true)))
+        await using (var writer = new System.IO.StreamWriter(stream, new System.Text.UTF8Encoding(true)))
         {
             // Truncate first so that overwriting a longer existing file leaves no trailing bytes
             // from it.
             stream.SetLength(0);
-            await wri.WriteAsync(sb.ToString());
+            await writer.WriteAsync(sb.ToString());
         }
         await TriggerLabelFlashAsync("CSV exported successfully!", 2000);
     }
@@ -178,7 +178,7 @@ public sealed partial class MainWindow : Window
     public async void SaveExcel_OnClick(object? intent)
     {
         if (DataContext is not UnitConverterViewModel vm || !vm.AllResults.Any()) return;
-        var picker = new Avalonia.Platform.Storage.FilePickerSaveOptions
+        var options = new Avalonia.Platform.Storage.FilePickerSaveOptions
         {
             Title = "Export Excel",
             SuggestedFileName = $"ObmeVex_Export_{DateTime.Now:yyyyMMdd_HHmm}",
@@ -190,7 +190,7 @@ public sealed partial class MainWindow : Window
         };
         var tl = TopLevel.GetTopLevel(this);
         if (tl?.StorageProvider is not { } sp) return;
-        var file = await sp.SaveFilePickerAsync(picker);
+        var file = await sp.SaveFilePickerAsync(options);
         if (file == null) return;
         using var wb = new XLWorkbook();
         var ws = wb.AddWorksheet("Resultaten");
